@@ -85,24 +85,23 @@ namespace plugins {
             // &gt; are turned back; other entities such as &amp; stay as they are. The answer is
             // then cut down to the ConsultarLoteRpsResposta element so that LoadXml below gets a
             // single root.
-            if (txRespostaWS.Contains("&lt;") || txRespostaWS.Contains("&gt;")) {
-                // a resposta vem com caracteres especiais;
-                // precisamos remover o envelope e os caracteres especiais
-                txRespostaWS = txRespostaWS.Replace("&lt;", "<").Replace("&gt;", ">");
-                // If the opening tag is absent, IndexOf gives -1 and Substring throws. This runs
-                // before the try, so the exception reaches the caller instead of producing the E99
-                // answer.
-                int pos = txRespostaWS.IndexOf("<ConsultarLoteRpsResposta");
-                txRespostaWS = txRespostaWS.Substring(pos);
-                // 27 is the length of "</ConsultarLoteRpsResposta>": 2 for "</", 24 for the name
-                // and 1 for ">". Adding it keeps the closing tag. LastIndexOf is used so that a
-                // nested element with the same name cannot end the cut early.
-                int fim = txRespostaWS.LastIndexOf("</ConsultarLoteRpsResposta>") + 27;
-                txRespostaWS = txRespostaWS.Substring(0, fim);
-                nfsecomum.Log.WriteLine("RESPOSTA TRATADA\r\n" + txRespostaWS);
-            }
-            // transforma a resposta no XML no formato ABRASF
             try {
+                if (txRespostaWS.Contains("&lt;") || txRespostaWS.Contains("&gt;")) {
+                    // a resposta vem com caracteres especiais;
+                    // precisamos remover o envelope e os caracteres especiais
+                    txRespostaWS = txRespostaWS.Replace("&lt;", "<").Replace("&gt;", ">");
+                    // If the opening tag is absent, IndexOf gives -1 and Substring throws, and the
+                    // catch below turns that into the E99 answer.
+                    int pos = txRespostaWS.IndexOf("<ConsultarLoteRpsResposta");
+                    txRespostaWS = txRespostaWS.Substring(pos);
+                    // 27 is the length of "</ConsultarLoteRpsResposta>": 2 for "</", 24 for the name
+                    // and 1 for ">". Adding it keeps the closing tag. LastIndexOf is used so that a
+                    // nested element with the same name cannot end the cut early.
+                    int fim = txRespostaWS.LastIndexOf("</ConsultarLoteRpsResposta>") + 27;
+                    txRespostaWS = txRespostaWS.Substring(0, fim);
+                    nfsecomum.Log.WriteLine("RESPOSTA TRATADA\r\n" + txRespostaWS);
+                }
+                // transforma a resposta no XML no formato ABRASF
                 // nem sempre vem o ListaNfse
                 System.Xml.XmlDocument xmlDocResp = new System.Xml.XmlDocument();
                 xmlDocResp.LoadXml(txRespostaWS);
@@ -217,23 +216,22 @@ namespace plugins {
             // realiza a comunicação com o webservice
             String txRespostaWS = Transmite(url, certificado, "ConsultarNfsePorRpsRequest", txt, envio.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.Item);
             nfsecomum.Log.WriteLine("RESPOSTA\r\n" + txRespostaWS);
-            if (txRespostaWS.Contains("&lt;") || txRespostaWS.Contains("&gt;")) {
-                // a resposta vem com caracteres especiais;
-                // precisamos remover o envelope e os caracteres especiais
-                txRespostaWS = txRespostaWS.Replace("&lt;", "<").Replace("&gt;", ">");
-                // If the opening tag is absent, IndexOf gives -1 and Substring throws. This
-                // happens outside the try, so the caller gets the exception rather than the E99
-                // answer.
-                int pos = txRespostaWS.IndexOf("<ConsultarNfseRpsResposta");
-                txRespostaWS = txRespostaWS.Substring(pos);
-                // 27 is the length of "</ConsultarNfseRpsResposta>": 2 + 24 + 1. Adding it keeps
-                // the closing tag in the cut text.
-                int fim = txRespostaWS.LastIndexOf("</ConsultarNfseRpsResposta>") + 27;
-                txRespostaWS = txRespostaWS.Substring(0, fim);
-                nfsecomum.Log.WriteLine("RESPOSTA TRATADA\r\n" + txRespostaWS);
-            }
-            // transforma a resposta no XML no formato ABRASF
             try {
+                if (txRespostaWS.Contains("&lt;") || txRespostaWS.Contains("&gt;")) {
+                    // a resposta vem com caracteres especiais;
+                    // precisamos remover o envelope e os caracteres especiais
+                    txRespostaWS = txRespostaWS.Replace("&lt;", "<").Replace("&gt;", ">");
+                    // If the opening tag is absent, IndexOf gives -1 and Substring throws, and the
+                    // catch below turns that into the E99 answer.
+                    int pos = txRespostaWS.IndexOf("<ConsultarNfseRpsResposta");
+                    txRespostaWS = txRespostaWS.Substring(pos);
+                    // 27 is the length of "</ConsultarNfseRpsResposta>": 2 + 24 + 1. Adding it keeps
+                    // the closing tag in the cut text.
+                    int fim = txRespostaWS.LastIndexOf("</ConsultarNfseRpsResposta>") + 27;
+                    txRespostaWS = txRespostaWS.Substring(0, fim);
+                    nfsecomum.Log.WriteLine("RESPOSTA TRATADA\r\n" + txRespostaWS);
+                }
+                // transforma a resposta no XML no formato ABRASF
                 // nem sempre vem o ListaNfse
                 System.Xml.XmlDocument xmlDocResp = new System.Xml.XmlDocument();
                 xmlDocResp.LoadXml(txRespostaWS);
