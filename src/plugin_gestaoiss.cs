@@ -251,14 +251,13 @@ namespace plugins {
                     // monta a mensagem de erro
                     txRespostaWS = "";
                     // The children are read by position, so each MensagemRetorno must list Codigo,
-                    // Mensagem and Correcao in that order. A message without Correcao has no third
-                    // child. Item(2) then returns null, the InnerText call throws, and the whole
-                    // answer becomes the E99 message.
+                    // Mensagem and Correcao in that order. Correcao is optional: a message without
+                    // it has no third child, and its Correcao is left out.
                     foreach (System.Xml.XmlNode xn in lstListaMensagemRetorno) {
                         txRespostaWS += "<MensagemRetorno>" +
                                         "<Codigo>" + xn.ChildNodes.Item(0).InnerText + "</Codigo>" +
                                         "<Mensagem>" + xn.ChildNodes.Item(1).InnerText + "</Mensagem>" +
-                                        "<Correcao>" + xn.ChildNodes.Item(2).InnerText + "</Correcao>" +
+                                        (xn.ChildNodes.Item(2) != null ? "<Correcao>" + xn.ChildNodes.Item(2).InnerText + "</Correcao>" : "") +
                                     "</MensagemRetorno>";
 
                     }
@@ -343,13 +342,13 @@ namespace plugins {
                     // monta a mensagem de erro
                     txRespostaWS = "";
                     // The children are read by position: Codigo, Mensagem, Correcao. A message
-                    // without Correcao makes Item(2) null, and the answer falls through to the E99
-                    // message in the catch.
+                    // without Correcao has no third child, and its Correcao is left out. The proxy
+                    // has already unescaped the answer, so the texts are escaped again.
                     foreach (System.Xml.XmlNode xn in lstListaMensagemRetorno) {
                         txRespostaWS += "<MensagemRetorno>" +
-                                        "<Codigo>" + xn.ChildNodes.Item(0).InnerText + "</Codigo>" +
-                                        "<Mensagem>" + xn.ChildNodes.Item(1).InnerText + "</Mensagem>" +
-                                        "<Correcao>" + xn.ChildNodes.Item(2).InnerText + "</Correcao>" +
+                                        "<Codigo>" + System.Security.SecurityElement.Escape(xn.ChildNodes.Item(0).InnerText) + "</Codigo>" +
+                                        "<Mensagem>" + System.Security.SecurityElement.Escape(xn.ChildNodes.Item(1).InnerText) + "</Mensagem>" +
+                                        (xn.ChildNodes.Item(2) != null ? "<Correcao>" + System.Security.SecurityElement.Escape(xn.ChildNodes.Item(2).InnerText) + "</Correcao>" : "") +
                                     "</MensagemRetorno>";
 
                     }

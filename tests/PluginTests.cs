@@ -147,10 +147,10 @@ namespace plugin_gestaoiss.Tests {
         }
 
         [Fact]
-        public void ConsultarNfseRps_ListaDeMensagens_E99SemCorrecao() {
+        public void ConsultarNfseRps_ListaDeMensagens_TambemSemCorrecao() {
             Assert.Contains("<ListaMensagemRetorno><MensagemRetorno><Codigo>E92</Codigo>", ConsultaRps("99"));
             string semCorrecao = ConsultaRps("99", Responde("ConsultarNfsePorRps", "<ConsultarNfseRpsResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><ListaMensagemRetorno><MensagemRetorno><Codigo>E10</Codigo><Mensagem>Falha</Mensagem></MensagemRetorno></ListaMensagemRetorno></ConsultarNfseRpsResposta>"));
-            Assert.Contains("<Codigo>E99</Codigo>", semCorrecao);
+            Assert.Contains("<ListaMensagemRetorno><MensagemRetorno><Codigo>E10</Codigo><Mensagem>Falha</Mensagem></MensagemRetorno></ListaMensagemRetorno>", semCorrecao);
         }
 
         [Fact]
@@ -161,10 +161,10 @@ namespace plugin_gestaoiss.Tests {
         }
 
         [Fact]
-        public void ConsultarNfse_ListaDeMensagens_E99SemCorrecao() {
+        public void ConsultarNfse_ListaDeMensagens_TambemSemCorrecao() {
             Assert.Contains("<ListaMensagemRetorno><MensagemRetorno><Codigo>E161</Codigo>", ConsultaFaixa("5", "9"));
             string semCorrecao = ConsultaFaixa("5", "9", Responde("ConsultarNfsePorFaixa", "<ConsultarNfseFaixaResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><ListaMensagemRetorno><MensagemRetorno><Codigo>E10</Codigo><Mensagem>Falha</Mensagem></MensagemRetorno></ListaMensagemRetorno></ConsultarNfseFaixaResposta>"));
-            Assert.Contains("<Codigo>E99</Codigo>", semCorrecao);
+            Assert.Contains("<ListaMensagemRetorno><MensagemRetorno><Codigo>E10</Codigo><Mensagem>Falha</Mensagem></MensagemRetorno></ListaMensagemRetorno>", semCorrecao);
         }
 
         [Fact]
