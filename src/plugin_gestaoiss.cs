@@ -517,8 +517,7 @@ namespace plugins {
 
                 // With this switch on, Discriminacao is rebuilt from every ComplementoServicos
                 // entry whose RPS number, series and type match this RPS. The entries are joined
-                // with "; ". If no entry matches, Discriminacao stays null and the Trim call
-                // throws.
+                // with "; ". If no entry matches, Discriminacao stays null and is left so.
                 if (Funcoes.FunGenericas.BuscaComplementosConfigurador(Dest.LoteRps.CpfCnpj.Item, "NaoEnviaObservacao").ToLower() == "sim") {
                     // preenche a Discriminacao com as demais observações
                     // há quem mande apenas o 1º serviço para dizer o que foi realizado e no 2º em diante traz 
@@ -533,7 +532,8 @@ namespace plugins {
                     // Worked example: entries "A" and "B" give "A; B; " (length 6). Trim gives "A;
                     // B;", and Substring(0, 6 - 2) yields "A; B". The length is taken before
                     // trimming, so this relies on Trim removing only that final space.
-                    ServicoDest.Discriminacao = ServicoDest.Discriminacao.Trim().Substring(0, ServicoDest.Discriminacao.Length - 2);
+                    if (ServicoDest.Discriminacao != null)
+                        ServicoDest.Discriminacao = ServicoDest.Discriminacao.Trim().Substring(0, ServicoDest.Discriminacao.Length - 2);
                 }
                 else { 
                     ServicoDest.Discriminacao = ServicoOrig.Discriminacao;
